@@ -1,0 +1,10 @@
+namespace Filament.Debugging
+{
+    public interface IConsoleDebugObject
+    {
+        /// <summary>
+        /// Writes this object's debug text through the given renderer.
+        /// </summary>
+        void RenderDebugText(ConsoleDebugRenderer inRenderer);
+    }
+}
