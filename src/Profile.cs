@@ -8,7 +8,7 @@ namespace Filament.Debugging
     {
         public static IDisposable Time(string inName)
         {
-            return null;
+            return new Timer(inName);
         }
 
         private class Timer : IDisposable
@@ -29,7 +29,7 @@ namespace Filament.Debugging
                 m_Stopwatch.Stop();
                 // Frame count is inclusive, so a timer started and stopped in the same frame
                 // reports 1.
-                Debug.LogFormat("[Profiling] {0}: {1}ms ({2} frames)", m_Name,
+                UnityEngine.Debug.LogFormat("[Profiling] {0}: {1}ms ({2} frames)", m_Name,
                     m_Stopwatch.ElapsedTicks / (float)Stopwatch.Frequency * 1000f, UnityEngine.Time.frameCount - m_FrameIdx + 1);
             }
         }

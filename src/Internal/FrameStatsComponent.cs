@@ -32,7 +32,7 @@ namespace Filament.Debugging.Internal
             {
                 m_FPSText.color = Color.red;
             }
-            else if(inEntry.PercentOfDesired < 0.9)
+            else if(inEntry.PercentOfDesired < 0.9f)
             {
                 m_FPSText.color = Color.yellow;
             }
