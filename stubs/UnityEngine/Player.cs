@@ -117,32 +117,36 @@ namespace UnityEngine
 
         public static void Log(object inMessage, Object inContext = null)
         {
-            Write(inMessage, new System.Diagnostics.StackTrace(1).ToString(), LogType.Log);
+            Write(inMessage, LogType.Log);
         }
 
         public static void LogWarning(object inMessage, Object inContext = null)
         {
-            Write(inMessage, new System.Diagnostics.StackTrace(1).ToString(), LogType.Warning);
+            Write(inMessage, LogType.Warning);
         }
 
         public static void LogError(object inMessage, Object inContext = null)
         {
-            Write(inMessage, new System.Diagnostics.StackTrace(1).ToString(), LogType.Error);
+            Write(inMessage, LogType.Error);
         }
 
         public static void LogFormat(string inFormat, params object[] inArgs)
         {
-            Write(string.Format(inFormat, inArgs), new System.Diagnostics.StackTrace(1).ToString(), LogType.Log);
+            Write(string.Format(inFormat, inArgs), LogType.Log);
         }
 
         public static void LogException(Exception inException)
         {
             var cause = inException.GetBaseException();
-            Write(cause.GetType().Name + ": " + cause.Message, inException.ToString(), LogType.Exception);
+            Write(cause.GetType().Name + ": " + cause.Message, LogType.Exception, inException.ToString());
         }
 
-        private static void Write(object inMessage, string inStackTrace, LogType inType)
+        /// <summary>
+        /// Without a stack trace of its own, the message gets its caller's.
+        /// </summary>
+        private static void Write(object inMessage, LogType inType, string inStackTrace = null)
         {
+            inStackTrace ??= new System.Diagnostics.StackTrace(2).ToString();
             string condition = inMessage?.ToString() ?? "Null";
             Console.WriteLine("[" + inType + "] " + condition);
             Application.Report(condition, inStackTrace, inType);
