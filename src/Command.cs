@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -265,7 +266,8 @@ namespace Filament.Debugging
                     case ArgType.Float:
                         {
                             float val;
-                            Single.TryParse(inArgs[i], out val);
+                            // The invariant culture makes a dot the decimal point on every system.
+                            Single.TryParse(inArgs[i], NumberStyles.Float, CultureInfo.InvariantCulture, out val);
                             args[i] = val;
                             break;
                         }
@@ -341,6 +343,7 @@ namespace Filament.Debugging
 
             if (s_Initialized)
             {
+                Monitor.Exit(s_ParseLock);
                 return;
             }
 

@@ -117,6 +117,9 @@ namespace Filament.Debugging.Tests
             Assert.Equal(":: framerate [framerate:int=-1]\nSets the desired framerate", m_Logs.Last());
             Run("type unalias h", "type h");
             Assert.Equal("[Command] Command with alias h does not exist.", m_Logs.Last());
+
+            Run("type alias a b", "type alias b a", "type a", "type unalias a", "type unalias b");
+            Assert.Contains("[Command] Command with alias a does not exist.", m_Logs);
         }
 
         [Fact]

@@ -126,12 +126,15 @@ namespace Filament.Debugging.Tests
         }
 
         [Fact]
-        public void AScreenshotHidesTheOverlayForOneFrameAndWritesAPng()
+        public void AScreenshotHidesTheOverlayUntilThePngIsWritten()
         {
             var overlay = DebugConsole.Current.VisibleGroup.GetComponent<CanvasGroup>();
             Run("key BackQuote");
             Find<Button>("Screenshot").onClick.Invoke();
             Assert.Equal(0f, overlay.alpha);
+            Player.RunFrame();
+            Assert.Equal(0f, overlay.alpha);
+            Assert.Empty(Directory.GetFiles("Screenshots"));
             Player.RunFrame();
             Assert.Equal(1f, overlay.alpha);
             var file = Assert.Single(Directory.GetFiles("Screenshots"));
@@ -139,9 +142,9 @@ namespace Filament.Debugging.Tests
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(file).Take(4));
             File.Delete(file);
 
-            Run("key F6");
+            Run("key F6", "");
             File.Delete(Assert.Single(Directory.GetFiles("Screenshots")));
-            Run("key BackQuote", "key F6");
+            Run("key BackQuote", "key F6", "");
             Assert.Empty(Directory.GetFiles("Screenshots"));
         }
     }

@@ -102,9 +102,9 @@ namespace Filament.Debugging.Internal
 
         /// <summary>
         /// Returns the lowercased command name, or null for empty input, and fills ioArgs with the
-        /// other tokens with quotes removed.
+        /// other tokens with quotes removed. inExpanded holds the aliases already expanded.
         /// </summary>
-        public static string GetCommand(string inText, ref List<string> ioArgs)
+        public static string GetCommand(string inText, ref List<string> ioArgs, HashSet<string> inExpanded = null)
         {
             if (ioArgs == null)
                 ioArgs = new List<string>();
@@ -120,14 +120,16 @@ namespace Filament.Debugging.Internal
 
             string alias = split[0].Replace("\"", string.Empty);
             // An alias is expanded and the line is parsed again, so aliases may chain. An alias
-            // that maps back to itself recurses without end.
-            if (DefaultCommands.GetAlias(alias, out string encodedAlias))
+            // met again in the same chain is not expanded again, so a cycle ends there.
+            if (inExpanded == null)
+                inExpanded = new HashSet<string>();
+            if (inExpanded.Add(alias) && DefaultCommands.GetAlias(alias, out string encodedAlias))
             {
                 var sb = new StringBuilder();
                 sb.Append(encodedAlias);
                 for (int i = 1; i < split.Length; ++i)
                     sb.Append(" ").Append(split[i]);
-                return GetCommand(sb.ToString(), ref ioArgs);
+                return GetCommand(sb.ToString(), ref ioArgs, inExpanded);
             }
 
             for (int i = 1; i < split.Length; ++i)

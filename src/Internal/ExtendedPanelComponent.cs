@@ -224,6 +224,10 @@ namespace Filament.Debugging.Internal
 
             PerformScreenshot();
 
+            // The capture is only queued and taken at the end of the next frame, so the overlay
+            // stays hidden until then.
+            yield return new WaitForEndOfFrame();
+
             if (m_HideForScreenshot != null)
             {
                 m_HideForScreenshot.alpha = 1f;

@@ -51,6 +51,7 @@ namespace UnityEngine
                 ? new Event { type = EventType.MouseDown, mousePosition = s_Click.Value }
                 : new Event { type = EventType.Repaint };
             MonoBehaviour.Broadcast("OnGUI");
+            ScreenCapture.WriteQueued();
             Coroutine.Resume(true);
             Time.frameCount++;
             Input.s_Down.Clear();
@@ -171,10 +172,27 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
+        private static readonly List<string> s_Queued = new List<string>();
+
         /// <summary>
-        /// The renderer is not rebuilt: this writes a blank PNG of the screen's size.
+        /// As the engine does, the capture is queued and taken once the next frame is drawn.
         /// </summary>
         public static void CaptureScreenshot(string inFileName)
+        {
+            s_Queued.Add(inFileName);
+        }
+
+        /// <summary>
+        /// The renderer is not rebuilt: each queued capture is a blank PNG of the screen's size.
+        /// </summary>
+        internal static void WriteQueued()
+        {
+            foreach (var fileName in s_Queued)
+                Write(fileName);
+            s_Queued.Clear();
+        }
+
+        private static void Write(string inFileName)
         {
             var pixels = new MemoryStream();
             using (var zlib = new ZLibStream(pixels, CompressionLevel.Fastest, true))
