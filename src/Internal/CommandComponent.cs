@@ -123,10 +123,10 @@ namespace Filament.Debugging.Internal
             // met again in the same chain is not expanded again, so a cycle ends there.
             if (inExpanded == null)
                 inExpanded = new HashSet<string>();
-            if (inExpanded.Add(alias) && DefaultCommands.GetAlias(alias, out string encodedAlias))
+            if (inExpanded.Add(alias) && DefaultCommands.GetAlias(alias, out string aliasedCommand))
             {
                 var sb = new StringBuilder();
-                sb.Append(encodedAlias);
+                sb.Append(aliasedCommand);
                 for (int i = 1; i < split.Length; ++i)
                     sb.Append(" ").Append(split[i]);
                 return GetCommand(sb.ToString(), ref ioArgs, inExpanded);

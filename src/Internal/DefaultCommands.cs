@@ -10,22 +10,22 @@ namespace Filament.Debugging.Internal
         #region Alias
         private static Dictionary<string, string> s_Aliases = new Dictionary<string, string>();
 
-        public static bool GetAlias(string inCommand, out string outCommand)
+        public static bool GetAlias(string inAlias, out string outCommand)
         {
-            // Returns false and leaves outCommand null when no alias is registered for inCommand.
-            return s_Aliases.TryGetValue(inCommand, out outCommand);
+            // Returns false and leaves outCommand null when no alias is registered for inAlias.
+            return s_Aliases.TryGetValue(inAlias, out outCommand);
         }
 
-        public static void CreateAlias(string inCommand, string inAlias)
+        public static void CreateAlias(string inAlias, string inCommand)
         {
             // Overwrites any existing mapping for the same key instead of throwing on a duplicate.
-            s_Aliases[inCommand] = inAlias;
+            s_Aliases[inAlias] = inCommand;
         }
 
-        public static void ClearAlias(string inCommand)
+        public static void ClearAlias(string inAlias)
         {
             // Removing a key that is not present is a no-op.
-            s_Aliases.Remove(inCommand);
+            s_Aliases.Remove(inAlias);
         }
         #endregion // Alias
 
@@ -52,7 +52,7 @@ namespace Filament.Debugging.Internal
 
         [Command("unalias", "Clears the alias.")]
         [Preserve]
-        private static void SetAlias(string alias)
+        private static void UnsetAlias(string alias)
         {
             ClearAlias(alias);
         }
