@@ -234,7 +234,7 @@ namespace Filament.Debugging
         }
 
         /// <summary>
-        /// Generators an argument list from string arguments.
+        /// Generates an argument list from string arguments.
         /// </summary>
         private object[] GenerateArgs(List<string> inArgs)
         {
@@ -390,23 +390,23 @@ namespace Filament.Debugging
         /// </summary>
         static private void ParseMethod(MethodInfo inMethod)
         {
-            var console = (Command)Attribute.GetCustomAttribute(inMethod, typeof(Command));
-            if (console != null)
+            var command = (Command)Attribute.GetCustomAttribute(inMethod, typeof(Command));
+            if (command != null)
             {
                 // The first method registered under an alias wins. Later methods with the same
                 // lowercased name are skipped without notice, in assembly and type enumeration
                 // order.
-                if (s_Commands.ContainsKey(console.Alias))
+                if (s_Commands.ContainsKey(command.Alias))
                 {
                     return;
                 }
 
                 // Non-static methods and methods with unsupported parameter types are left out of
                 // both collections.
-                if (console.Parse(inMethod))
+                if (command.Parse(inMethod))
                 {
-                    s_Commands.Add(console.Alias, console);
-                    s_SortedCommands.Add(console);
+                    s_Commands.Add(command.Alias, command);
+                    s_SortedCommands.Add(command);
                 }
             }
         }

@@ -34,12 +34,12 @@ namespace Filament.Debugging
         /// </summary>
         private void AllocateTextObjects(int inNewCapacity)
         {
-            var newSize = m_TextObjects.Length;
-            if (newSize >= inNewCapacity)
+            var oldSize = m_TextObjects.Length;
+            if (oldSize >= inNewCapacity)
                 return; // Nothing to do.
             
             System.Array.Resize(ref m_TextObjects, inNewCapacity);
-            for (int i = newSize; i < inNewCapacity; i++)
+            for (int i = oldSize; i < inNewCapacity; i++)
             {
                 var newObj = Object.Instantiate(m_TextPrefab);
                 newObj.gameObject.SetActive(false);
