@@ -28,7 +28,7 @@ namespace Filament.Debugging.Internal
 
             // Colour thresholds are fractions of the target rate: below 0.5 red, below 0.9 yellow,
             // otherwise white.
-            if(inEntry.PercentOfDesired < 0.5)
+            if(inEntry.PercentOfDesired < 0.5f)
             {
                 m_FPSText.color = Color.red;
             }
