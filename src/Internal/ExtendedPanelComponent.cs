@@ -137,19 +137,16 @@ namespace Filament.Debugging.Internal
 
             foreach (Tab tab in m_Tabs)
             {
-                // Copied into a local so each listener compares against its own tab.
-                Tab thisTab = tab;
-
                 tab.button.onClick.AddListener(() =>
                 {
                     // Clicking a tab toggles it and closes every other tab, so at most one of
                     // these panels is open at a time.
                     foreach (Tab otherTab in m_Tabs)
                     {
-                        if (otherTab != thisTab)
+                        if (otherTab != tab)
                             otherTab.Hide();
                         else
-                            thisTab.Toggle();
+                            tab.Toggle();
                     }
                 });
             }
